@@ -152,8 +152,8 @@ public class UnityAudioLayer : MonoBehaviour
 	
 	/// <summary>
 	/// Builds a throwaway AudioSource because PlayClipAtPoint cannot change pitch. Pitch is an
-	/// offset, so 0 plays at normal speed. The object is destroyed after the clip's unpitched
-	/// length.
+	/// offset, so 0 plays at normal speed. The object is destroyed after the clip's length divided
+	/// by the pitch, when a slowed or quickened sound ends.
 	/// </summary>
 	public void PlayCuePitchedVolume(int effect, float pitch, float volume)
 	{
@@ -161,11 +161,11 @@ public class UnityAudioLayer : MonoBehaviour
 		someSound.transform.position = camera_pos;
 		AudioSource aSource = someSound.AddComponent<AudioSource>();
 		aSource.clip   = sound_effects[effect];
-		aSource.volume = sound_effects_volume[effect]*volume_fx;
+		aSource.volume = sound_effects_volume[effect]*volume*volume_fx;
 		aSource.loop   = false;
 		aSource.pitch  = 1.0f+pitch;
 		aSource.Play();
-	    Destroy(someSound, sound_effects[effect].length);
+	    Destroy(someSound, sound_effects[effect].length/aSource.pitch);
 	}
 
 	

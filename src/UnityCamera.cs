@@ -17,8 +17,8 @@ public class UnityCamera : MonoBehaviour
 	{
 		the_camera = (Camera)GetComponent(typeof(Camera));
 		// Half the height is 360 at 16:9. A wider ratio shrinks it, for example 360/(1.6/1.778)
-		// becomes 400 at 16:10.
-		the_camera.orthographicSize = (int)(360/(ratio/DEFAULT_RATIO));
+		// becomes 400 at 16:10, rounded to the nearest whole size since the quotient lands just below.
+		the_camera.orthographicSize = (int)(360/(ratio/DEFAULT_RATIO)+0.5f);
 		cam_position = the_camera.transform.position;
 		cam_rotation = the_camera.transform.rotation;
 		bloom_script = (BloomFlares)the_camera.GetComponent(typeof(BloomFlares));

@@ -207,7 +207,7 @@ public class UnityManager : MonoBehaviour
 		
 		yield return StartCoroutine(Playtomic.Leaderboards.Save(leaderboard, score, true, false));
 
-		Playtomic_Response response = Playtomic.PlayerLevels.GetResponse("Save");
+		Playtomic_Response response = Playtomic.Leaderboards.GetResponse("Save");
 
 		if (response.Success) {
 			Debug.Log("Score saved!");
