@@ -58,7 +58,7 @@ public static class Playtomic
 			responses["Save"] = Answer(delegate(List<KeyValuePair<string, Playtomic_PlayerScore>> all){
 				KeyValuePair<string, Playtomic_PlayerScore> old = all.Find(e => e.Key == table && e.Value.Name == score.Name);
 				if( !allowduplicates && old.Value != null ){
-					if( (highest ? score.Points <= old.Value.Points : score.Points >= old.Value.Points) ){
+					if( highest ? score.Points <= old.Value.Points : score.Points >= old.Value.Points ){
 						return new Playtomic_Response{ Success = true };
 					}
 					all.Remove(old);
@@ -106,8 +106,8 @@ public static class Playtomic
 					string[] fields = line.Split('\t');
 					Playtomic_PlayerScore score = new Playtomic_PlayerScore{ Name = fields[1], Points = long.Parse(fields[2]),
 						SDate = DateTime.Parse(fields[3], null, DateTimeStyles.RoundtripKind) };
-					foreach(string field in fields.Skip(4)){
-						score.CustomData[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=')+1);
+					foreach(string[] data in fields.Skip(4).Select(field => field.Split('=', 2))){
+						score.CustomData[data[0]] = data[1];
 					}
 					all.Add(new KeyValuePair<string, Playtomic_PlayerScore>(fields[0], score));
 				}
