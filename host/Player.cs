@@ -27,8 +27,8 @@ public static class Player
 	public static void LoadLauncher(params string[] modes)
 	{
 		if( modes.Length > 0 ){
-			Screen.resolutions = Array.ConvertAll(modes, mode => new Resolution{
-				width = int.Parse(mode.Split('x')[0]), height = int.Parse(mode.Split('x')[1]) });
+			Screen.resolutions = Array.ConvertAll(Array.ConvertAll(modes, mode => mode.Split('x')), size => new Resolution{
+				width = int.Parse(size[0]), height = int.Parse(size[1]) });
 		}
 		GameObject.scene.Clear();
 		UnityLoadingScreen launcher = new GameObject("Launcher").AddComponent<UnityLoadingScreen>();
