@@ -267,16 +267,14 @@ public class UnityAudioLayer : MonoBehaviour
 	
 	public void FastForwardMusic(float amount)
 	{
-		float current_time = music_source.time;
-		music_source.time = current_time+amount;
+		music_source.time += amount;
 		ff_soften = 0.45f;
 		this.AdjustMusicVolume(ff_soften);
 	}
 	
 	public void RewindMusic(float amount)
 	{
-		float current_time = music_source.time;
-		music_source.time = current_time-amount;
+		music_source.time -= amount;
 		ff_soften = 0.45f;
 		this.AdjustMusicVolume(ff_soften);
 	}
